@@ -1,0 +1,11 @@
+using System.Web;
+
+namespace Nebulosa.Data.Orm
+{
+    /// <summary>
+    /// Holds no members yet.
+    /// </summary>
+    public class Reflection
+    {
+    }
+}
