@@ -1,0 +1,1 @@
+<%@ Application Inherits="Nebulosa.MvcApplication" Language="C#" %>
