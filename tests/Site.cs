@@ -25,7 +25,7 @@ namespace Nebulosa.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Folder, relative)));
                 File.Copy(file, Path.Combine(Folder, relative));
             }
-            Directory.CreateDirectory(StorePath.Replace("nebulosa.ndb", ""));
+            Directory.CreateDirectory(Path.Combine(Folder, "App_Data"));
             File.Copy(typeof(Host).Assembly.Location, Path.Combine(Folder, "bin", Path.GetFileName(typeof(Host).Assembly.Location)));
         }
 
