@@ -22,11 +22,13 @@ namespace Nebulosa.Tests
             {
                 string relative = file.Substring(Source.Length + 1);
                 if (relative.StartsWith("App_Data") || relative.StartsWith("obj")) continue;
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Folder, relative)));
-                File.Copy(file, Path.Combine(Folder, relative));
+                string target = Path.Combine(Folder, relative);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
             }
-            Directory.CreateDirectory(Path.Combine(Folder, "App_Data"));
-            File.Copy(typeof(Host).Assembly.Location, Path.Combine(Folder, "bin", Path.GetFileName(typeof(Host).Assembly.Location)));
+            Directory.CreateDirectory(Path.GetDirectoryName(StorePath));
+            string tests = typeof(Host).Assembly.Location;
+            File.Copy(tests, Path.Combine(Folder, "bin", Path.GetFileName(tests)));
         }
 
         public string StorePath { get { return Path.Combine(Folder, "App_Data", "nebulosa.ndb"); } }
