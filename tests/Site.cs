@@ -62,6 +62,15 @@ namespace Nebulosa.Tests
             return Send(page, "POST", Encoding.UTF8.GetBytes(form));
         }
 
+        /// <summary>
+        /// Runs a job inside the application, under an HttpContext of its own as a request has.
+        /// </summary>
+        public string Run(Func<string> job)
+        {
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("", "", new StringWriter()));
+            return job();
+        }
+
         string Send(string page, string verb, byte[] body)
         {
             StringWriter output = new StringWriter();

@@ -96,10 +96,47 @@ namespace Nebulosa.Data.Hal
                 entities.Add(model.GetType().ToString(), new List<object>());
             }
 
-            List<PropertyInfo> pks = ((Model)(object)model).GetPrimaryKeys();
-
             // Unique indexes are collected but never checked.
             List<PropertyInfo> uniques = ((Model)(object)model).GetIndexes(true);
+
+            // With no primary keys the probe has no set properties, Get finds nothing, and the
+            // model is always added.
+            if (Get(KeyProbe(model)) != null) return;
+
+            entities[typeof(T).ToString()].Add(model);     
+        }
+        
+        /// <summary>
+        /// Replaces the stored record of the model's type whose primary key values equal the
+        /// model's; nothing if none does.
+        /// </summary>
+        public void Update<T> (T model)
+        {
+            Model stored = Get(KeyProbe(model));
+
+            if (stored == null) return;
+
+            List<object> list = entities[typeof(T).ToString()];
+
+            list[list.IndexOf(stored)] = model;
+        }
+        
+        /// <summary>
+        /// Removes the stored record of the model's type whose primary key values equal the
+        /// model's; nothing if none does.
+        /// </summary>
+        public void Delete<T> (T model)
+        {
+            Model stored = Get(KeyProbe(model));
+
+            if (stored == null) return;
+
+            entities[typeof(T).ToString()].Remove(stored);
+        }
+
+        protected T KeyProbe<T> (T model)
+        {
+            List<PropertyInfo> pks = ((Model)(object)model).GetPrimaryKeys();
 
             Type modelType = typeof(T);
 
@@ -113,20 +150,8 @@ namespace Nebulosa.Data.Hal
             {
                 test.GetType().GetProperty(pks[i].Name).SetValue(test, pks[i].GetValue(model, null), null);
             }
-                        
-            // With no primary keys the probe has no set properties, Get finds nothing, and the
-            // model is always added.
-            if (Get(test) != null) return;
 
-            entities[typeof(T).ToString()].Add(model);     
-        }
-        
-        public void Update<T> (T model)
-        {
-        }
-        
-        public void Delete<T> (T model)
-        {
+            return test;
         }
         
         /// <summary>

@@ -17,11 +17,16 @@ namespace Nebulosa.Data.Orm
 
         public void Insert(DbProvider provider)
         {
+            Call("Insert", provider);
+        }
+
+        private void Call(string operation, DbProvider provider)
+        {
             Type type = this.GetType();
 
             // Resolved by name, so the provider type must expose exactly one public method named
-            // Insert, or GetMethod throws.
-            MethodInfo buildPost = provider.GetType().GetMethod("Insert");
+            // after the operation, or GetMethod throws.
+            MethodInfo buildPost = provider.GetType().GetMethod(operation);
 
             // Closed over the runtime type, so the store files the record under the subclass name
             // rather than Model.
@@ -32,12 +37,12 @@ namespace Nebulosa.Data.Orm
         
         public void Update()
         {
-                        
+            Call("Update", DbProvider.Instance);
         }
 
         public void Delete()
         {
-
+            Call("Delete", DbProvider.Instance);
         }
 
         public Model Get ()
@@ -51,9 +56,19 @@ namespace Nebulosa.Data.Orm
             return provider.Get<Model>(this);
         }
 
+        /// <summary>
+        /// Fills this model's properties from the record Get finds for it; unchanged if none.
+        /// </summary>
         public void Hidrate()
         {
+            Model stored = Get();
 
+            if (stored == null) return;
+
+            foreach (PropertyInfo property in GetType().GetProperties())
+            {
+                property.SetValue(this, property.GetValue(stored, null), null);
+            }
         }
         
         /// <summary>

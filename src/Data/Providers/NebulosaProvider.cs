@@ -42,12 +42,16 @@ namespace Nebulosa.Data.Providers
 
         public void Update<T>(T model)
         {
+            hal.Update(model);
 
+            hal.Save();
         }
 
         public void Delete<T>(T model)
         {
+            hal.Delete(model);
 
+            hal.Save();
         }
 
         public Model Get<T>(T model)
