@@ -1,4 +1,7 @@
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace Nebulosa.Tests
@@ -76,6 +79,25 @@ namespace Nebulosa.Tests
 
                 Assert.Contains("value=\"first\"", page);
                 Assert.DoesNotContain("second", File.ReadAllText(site.StorePath));
+            }
+        }
+
+        [Fact]
+        public void ConcurrentSavesOfDifferentTypesAreAllStored()
+        {
+            using (Site site = new Site())
+            {
+                Host host = site.Start();
+                host.Get("");
+                string[] pages = new string[30];
+                Thread[] posts = Enumerable.Range(0, pages.Length).Select(i => new Thread(() =>
+                    pages[i] = host.Post("Install", Valid.Replace("sqlserver", "type" + i) + "server" + i))).ToArray();
+
+                foreach (Thread post in posts) post.Start();
+                foreach (Thread post in posts) post.Join();
+
+                for (int i = 0; i < pages.Length; i++) Assert.Contains("value=\"server" + i + "\"", pages[i]);
+                Assert.Equal(pages.Length, Regex.Matches(File.ReadAllText(site.StorePath), "DatabaseServer").Count);
             }
         }
     }

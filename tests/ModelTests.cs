@@ -1,9 +1,18 @@
 using System.IO;
+using Nebulosa.Data.Orm;
 using Nebulosa.Models;
 using Xunit;
 
 namespace Nebulosa.Tests
 {
+    public class Counter : Model
+    {
+        [PrimaryKey]
+        public string Name { get; set; }
+
+        public int Hits { get; set; }
+    }
+
     public class ModelTests
     {
         static DatabaseConfigModel Config(string type, string server)
@@ -75,6 +84,26 @@ namespace Nebulosa.Tests
                 });
 
                 Assert.Equal("first nebulosa kept ", found);
+            }
+        }
+
+        [Fact]
+        public void InsertUpdateAndDeleteMatchOnKeysAloneWhenOtherFieldsAreValueTypes()
+        {
+            using (Site site = new Site())
+            {
+                site.Start().Run(() =>
+                {
+                    new Counter { Name = "a", Hits = 1 }.Insert();
+                    new Counter { Name = "a", Hits = 2 }.Insert();
+                    new Counter { Name = "b", Hits = 1 }.Insert();
+                    new Counter { Name = "b", Hits = 3 }.Update();
+                    new Counter { Name = "c", Hits = 1 }.Insert();
+                    new Counter { Name = "c", Hits = 1 }.Delete();
+                    return "";
+                });
+
+                Assert.Contains("[{\\\"Name\\\":\\\"a\\\",\\\"Hits\\\":1},{\\\"Name\\\":\\\"b\\\",\\\"Hits\\\":3}]", File.ReadAllText(site.StorePath));
             }
         }
     }

@@ -99,9 +99,9 @@ namespace Nebulosa.Data.Hal
             // Unique indexes are collected but never checked.
             List<PropertyInfo> uniques = ((Model)(object)model).GetIndexes(true);
 
-            // With no primary keys the probe has no set properties, Get finds nothing, and the
-            // model is always added.
-            if (Get(KeyProbe(model)) != null) return;
+            // With no primary keys Get compares nothing, finds nothing, and the model is always
+            // added.
+            if (Get(KeyProbe(model), ((Model)(object)model).GetPrimaryKeys()) != null) return;
 
             entities[typeof(T).ToString()].Add(model);     
         }
@@ -112,7 +112,7 @@ namespace Nebulosa.Data.Hal
         /// </summary>
         public void Update<T> (T model)
         {
-            Model stored = Get(KeyProbe(model));
+            Model stored = Get(KeyProbe(model), ((Model)(object)model).GetPrimaryKeys());
 
             if (stored == null) return;
 
@@ -127,7 +127,7 @@ namespace Nebulosa.Data.Hal
         /// </summary>
         public void Delete<T> (T model)
         {
-            Model stored = Get(KeyProbe(model));
+            Model stored = Get(KeyProbe(model), ((Model)(object)model).GetPrimaryKeys());
 
             if (stored == null) return;
 
@@ -143,7 +143,8 @@ namespace Nebulosa.Data.Hal
             // Model types need a public parameterless constructor, or ctor is null here.
             var ctor = modelType.GetConstructor(new Type[] { });
 
-            // A blank probe holding only the key values, so Get matches on keys alone.
+            // A blank probe holding the key values; its value-type fields keep their defaults, so
+            // Get is also handed the keys to compare alone.
             T test = (T)ctor.Invoke(new object[] { });
             
             for (int i = 0; i < pks.Count; i++)
@@ -155,10 +156,10 @@ namespace Nebulosa.Data.Hal
         }
         
         /// <summary>
-        /// Returns the first stored record whose values equal every non-null property of the probe;
-        /// null if none.
+        /// Returns the first stored record whose values equal every non-null property of the probe,
+        /// or only of the given properties; null if none.
         /// </summary>
-        public Model Get<T> (T model)
+        public Model Get<T> (T model, List<PropertyInfo> properties = null)
         {
             if (!entities.ContainsKey(model.GetType().ToString()))
             {
@@ -167,7 +168,7 @@ namespace Nebulosa.Data.Hal
 
             List<Model> ret = new List<Model>();
 
-            PropertyInfo[] reflected = model.GetType().GetProperties();
+            PropertyInfo[] reflected = properties == null ? model.GetType().GetProperties() : properties.ToArray();
 
             for (int i = 0; i < entities[model.GetType().ToString()].Count; i++)
             {

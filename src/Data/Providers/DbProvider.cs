@@ -5,18 +5,23 @@ namespace Nebulosa.Data.Providers
     public class DbProvider
     {
         protected static DbProvider instance;
+        // One lock for every instance, since they share Trace and the store's file.
+        protected static object sync = new object();
         public static string Trace;
         protected IProvider provider;
         public static DbProvider Instance {
             get
             {
-                if (instance == null)
+                lock (sync)
                 {
-                    // The shared instance is built on the first read of Instance, not at type
-                    // load.
-                    instance = new DbProvider();
+                    if (instance == null)
+                    {
+                        // The shared instance is built on the first read of Instance, not at type
+                        // load.
+                        instance = new DbProvider();
+                    }
+                    return instance;
                 }
-                return instance;
             }
         }
         public DbProvider()
@@ -37,24 +42,36 @@ namespace Nebulosa.Data.Providers
 
         public void Insert<T>(T model)
         {
-            provider.Insert(model);
+            lock (sync)
+            {
+                provider.Insert(model);
+            }
         }
 
         public void Update<T>(T model)
         {
-            provider.Update(model);
+            lock (sync)
+            {
+                provider.Update(model);
+            }
         }
 
         public void Delete<T>(T model)
         {
-            provider.Delete(model);
+            lock (sync)
+            {
+                provider.Delete(model);
+            }
         }
 
         public T Get<T>(T model)
         {
             // The cast throws InvalidCastException when the provider returns something that is not
             // a T; a null result passes through for reference types but throws for value types.
-            return Cast<T>( provider.Get(model) );
+            lock (sync)
+            {
+                return Cast<T>( provider.Get(model) );
+            }
         }
 
         #endregion
