@@ -101,7 +101,7 @@ namespace Nebulosa.Data.Hal
 
             // With no primary keys Get compares nothing, finds nothing, and the model is always
             // added.
-            if (Get(KeyProbe(model), ((Model)(object)model).GetPrimaryKeys()) != null) return;
+            if (GetByKey(model) != null) return;
 
             entities[typeof(T).ToString()].Add(model);     
         }
@@ -112,7 +112,7 @@ namespace Nebulosa.Data.Hal
         /// </summary>
         public void Update<T> (T model)
         {
-            Model stored = Get(KeyProbe(model), ((Model)(object)model).GetPrimaryKeys());
+            Model stored = GetByKey(model);
 
             if (stored == null) return;
 
@@ -127,14 +127,18 @@ namespace Nebulosa.Data.Hal
         /// </summary>
         public void Delete<T> (T model)
         {
-            Model stored = Get(KeyProbe(model), ((Model)(object)model).GetPrimaryKeys());
+            Model stored = GetByKey(model);
 
             if (stored == null) return;
 
             entities[typeof(T).ToString()].Remove(stored);
         }
 
-        protected T KeyProbe<T> (T model)
+        /// <summary>
+        /// Returns the stored record of the model's type whose primary key values equal the
+        /// model's; null if none.
+        /// </summary>
+        protected Model GetByKey<T> (T model)
         {
             List<PropertyInfo> pks = ((Model)(object)model).GetPrimaryKeys();
 
@@ -144,7 +148,7 @@ namespace Nebulosa.Data.Hal
             var ctor = modelType.GetConstructor(new Type[] { });
 
             // A blank probe holding the key values; its value-type fields keep their defaults, so
-            // Get is also handed the keys to compare alone.
+            // Get is handed the keys to compare alone.
             T test = (T)ctor.Invoke(new object[] { });
             
             for (int i = 0; i < pks.Count; i++)
@@ -152,7 +156,7 @@ namespace Nebulosa.Data.Hal
                 test.GetType().GetProperty(pks[i].Name).SetValue(test, pks[i].GetValue(model, null), null);
             }
 
-            return test;
+            return Get(test, pks);
         }
         
         /// <summary>
