@@ -55,11 +55,9 @@ namespace Nebulosa.Data.Hal
 
                 Type constructedListType = genericType.MakeGenericType(type);
 
-                MethodInfo methodd = ser.GetType().
+                MethodInfo method = ser.GetType().
                     GetMethod("Deserialize", new Type[] { typeof(string) }).
                     MakeGenericMethod(constructedListType);
-
-                MethodInfo method = methodd;
 
                 // Deserialize returns a typed List, which is read as IEnumerable of object so it
                 // can sit in the shared dictionary.
