@@ -176,7 +176,7 @@ namespace Nebulosa.Data.Hal
             {
                 Model trg = (Model)entities[model.GetType().ToString()][i];
 
-                bool count = false;
+                bool compared = false;
                 bool match = true;
 
                 // Null properties are ignored. Non-nullable value types are never null, so their
@@ -192,7 +192,7 @@ namespace Nebulosa.Data.Hal
 
                         if (reflected[j].GetValue(model, null).Equals(trg.GetType().GetProperty(reflected[j].Name).GetValue(trg, null)))
                         {
-                            count = true;
+                            compared = true;
                             DbProvider.Trace += "TRUE_____";
                         } else
                         {
@@ -204,7 +204,7 @@ namespace Nebulosa.Data.Hal
 
                 // A record counts only if at least one property was compared and all compared ones
                 // were equal, so a probe with nothing set matches nothing.
-                if (count)
+                if (compared)
                 {
                     if (match)
                     {
