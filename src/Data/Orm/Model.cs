@@ -26,11 +26,11 @@ namespace Nebulosa.Data.Orm
 
             // Resolved by name, so the provider type must expose exactly one public method named
             // after the operation, or GetMethod throws.
-            MethodInfo buildPost = provider.GetType().GetMethod(operation);
+            MethodInfo generic = provider.GetType().GetMethod(operation);
 
             // Closed over the runtime type, so the store files the record under the subclass name
             // rather than Model.
-            MethodInfo method = buildPost.MakeGenericMethod(type);
+            MethodInfo method = generic.MakeGenericMethod(type);
 
             method.Invoke(provider, new object[] { this });
         }
