@@ -101,26 +101,26 @@ namespace Nebulosa.Data.Orm
 
         public List<PropertyInfo> GetIndexes(bool unique)
         {
-            List<PropertyInfo> pks = new List<PropertyInfo>();
+            List<PropertyInfo> indexes = new List<PropertyInfo>();
 
             PropertyInfo[] properties = GetType().GetProperties();
 
             for (int i = 0; i < properties.Length; i++)
             {
-                IndexAttribute[] pk = (IndexAttribute[]) properties[i].GetCustomAttributes(typeof(IndexAttribute), true);
+                IndexAttribute[] index = (IndexAttribute[]) properties[i].GetCustomAttributes(typeof(IndexAttribute), true);
 
-                if (pk.Length > 0)
+                if (index.Length > 0)
                 {
                     // Only the first IndexAttribute on a property is consulted for the Unique
                     // flag.
-                    if (!unique || (unique && pk[0].Unique))
+                    if (!unique || (unique && index[0].Unique))
                     {
-                        pks.Add(properties[i]);
+                        indexes.Add(properties[i]);
                     }
                 }
             }                                    
 
-            return pks;
+            return indexes;
         }
 
         public void GetFields()
